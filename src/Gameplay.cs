@@ -86,7 +86,7 @@ public class Gameplay : MonoBehaviour
         // Freezes the game during the intro; BeginGame restores it to 1.
         Time.timeScale = 0f;
 
-        StartIntro();
+        StartExplanation();
     }
 
     public void ResetGame() {

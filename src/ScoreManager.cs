@@ -97,6 +97,7 @@ public class ScoreManager : MonoBehaviour {
 	public List<CharacterConfiguration> GenerateTargets()
 	{
 		currentTargetConfigs.Clear();
+		CharacterConfiguration.ResetGenerator();
 		// Clearing the cache forces the next lookup to rebuild the list for the new
 		// configurations.
 		targetCache = null;
