@@ -225,7 +225,7 @@ public static class Program
         gameplay.centerPoint.transform.position = new Vector3(10, 0, 30);
 
         var spawnPoints = new List<GameObject>();
-        foreach (var (position, heading) in new[] { (new Vector3(0, 0, -35), 0f), (new Vector3(50, 0, -20), 323f), (new Vector3(-25, 0, 25), 270f), (new Vector3(-45, 0, -10), 90f) })
+        foreach (var (position, heading) in new[] { (new Vector3(0, 0, -35), 0f), (new Vector3(50, 0, -20), 323f), (new Vector3(-25, 0, 25), 250f), (new Vector3(-45, 0, -10), 90f) })
         {
             var point = new GameObject("SpawnPoint" + (spawnPoints.Count + 1)) { layer = 9 };
             point.transform.position = position;
