@@ -172,7 +172,7 @@ namespace UnityEngine
         /// <summary>
         /// The maximum is exclusive.
         /// </summary>
-        public static int Range(int min, int max) => min < max ? random.Next(min, max) : min;
+        public static int Range(int min, int max) => random.Next(min, max);
 
         public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
     }
