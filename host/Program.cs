@@ -204,7 +204,14 @@ public static class Program
         Button(explanation, "StartIntro", n => gameplay.StartIntro());
         Button(intro, "BeginGame", n => gameplay.BeginGame());
         Button(dead, "ResetGame", n => gameplay.ResetGame());
-        Button(win, tutorial ? "FinishedTutorial" : "NextLevel", n => (tutorial ? (Action)gameplay.FinishedTutorial : gameplay.NextLevel)());
+        if (tutorial)
+        {
+            Button(win, "FinishedTutorial", n => gameplay.FinishedTutorial());
+        }
+        else
+        {
+            Button(win, "NextLevel", n => gameplay.NextLevel());
+        }
         Button(canvas, "MoveTo", n => gameplay.MoveTo(n));
 
         var player = new GameObject("Player");
