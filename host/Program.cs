@@ -226,7 +226,6 @@ public static class Program
         Set(interaction, "npcLayerMask", (LayerMask)(1 << 8));
         Set(interaction, "castMask", (LayerMask)(1 << 8 | 1 << 9));
         Set(interaction, "castRadius", 2f);
-        interaction.screenEdge = 0.1f;
         gameplay.thePlayer = player;
         gameplay.centerPoint = new GameObject("CenterPoint");
         gameplay.centerPoint.transform.position = new Vector3(10, 0, 30);

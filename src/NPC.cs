@@ -142,8 +142,7 @@ public class NPC : MonoBehaviour
                 //disable if no navMesh is found
             } else {
                 Debug.Log("Could not find NavMesh", this);
-                // With no NavMesh the agent stays null, but Start's SetNewTarget still writes
-                // agent.speed first.
+                // With no NavMesh the agent stays null, and Start's SetNewTarget skips it.
                 gameObject.SetActive(false);
             }
 
@@ -173,7 +172,6 @@ public class NPC : MonoBehaviour
         newDestination.z += Random.Range(-roamingRadius, roamingRadius);
         
         // setting new destination
-        agent.speed = baseWalkingSpeed;
         SetNewTarget(newDestination);
     }
 
@@ -182,6 +180,7 @@ public class NPC : MonoBehaviour
         // Guards against inactive NPCs that never got an agent.
         if (agent == null || !gameObject.activeSelf) return;
 
+        agent.speed = baseWalkingSpeed;
         agent.SetDestination(newDestination);
         targetUpdateInterval = Random.Range(1f, maxTargetUpdateInterval);
     }

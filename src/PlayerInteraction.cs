@@ -32,7 +32,7 @@ public class PlayerInteraction : MonoBehaviour {
 
 	public float personalSpaceRadius = 8f;
 	public float repelSpaceRadius = 6f;
-	public float screenEdge = 3f;
+	public float screenEdge = 0.1f;
 	private float handDelta;
 
 	public float handWavingSpeed = 5f;
@@ -150,8 +150,8 @@ public class PlayerInteraction : MonoBehaviour {
 	{
 		if (!camFreeze)
 		{
-			// screenEdge multiplies Screen.width, so the default 3 puts every cursor position on
-			// the left edge; values below 0.5 are needed for a centre dead zone.
+			// screenEdge is a fraction of Screen.width, so the default 0.1 turns the view while
+			// the cursor is within a tenth of either edge.
 			if (Input.mousePosition.x < Screen.width * screenEdge)
 			{
 				// One degree per frame, so the panning speed follows the frame rate.

@@ -54,7 +54,7 @@ public class ScoreManager : MonoBehaviour {
 
 	/// <summary>
 	/// Built once from every NPC in the scene matching a target configuration; an NPC matching two
-	/// configurations is added twice.
+	/// configurations is added once.
 	/// </summary>
 	List<NPC> GetCurrentTargets()
 	{
@@ -69,6 +69,7 @@ public class ScoreManager : MonoBehaviour {
 				if (config.Compare((npc as NPC).configuration))
 				{
 					targetCache.Add((npc as NPC));
+					break;
 				}
 			}
 		}
