@@ -36,7 +36,7 @@ public class Gameplay : MonoBehaviour
         isPlaying = false;
         // Tutorial uses the spawn point flagged isFirst; other levels use whatever
         // FindObjectsOfType returns first, so that order is not fixed.
-        playerSpawnPoints = FindObjectsOfType(typeof(SpawnPoint)) as SpawnPoint[];
+        playerSpawnPoints = FindObjectsOfType<SpawnPoint>();
 
         // Only logs here; MoveTo(pos) later indexes these points and may go out of range.
         if (playerSpawnPoints.Length < 4)

@@ -62,13 +62,13 @@ public class ScoreManager : MonoBehaviour {
 			return targetCache;
 
 		targetCache = new List<NPC>();
-		foreach (var npc in FindObjectsOfType(typeof(NPC)))
+		foreach (var npc in FindObjectsOfType<NPC>())
 		{
 			foreach (var config in currentTargetConfigs)
 			{
-				if (config.Compare((npc as NPC).configuration))
+				if (config.Compare(npc.configuration))
 				{
-					targetCache.Add((npc as NPC));
+					targetCache.Add(npc);
 					break;
 				}
 			}

@@ -60,19 +60,11 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Components of the type on active objects, as an array of that very type.
+        /// Components of the type on active objects.
         /// </summary>
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            var found = Engine.Active(type).ToArray();
-            var array = Array.CreateInstance(type, found.Length);
-            Array.Copy(found, array, found.Length);
-            return (Object[])array;
-        }
-
         public static T[] FindObjectsOfType<T>() where T : Object
         {
-            return (T[])FindObjectsOfType(typeof(T));
+            return Engine.Active(typeof(T)).Cast<T>().ToArray();
         }
 
         public static bool operator ==(Object a, Object b)
