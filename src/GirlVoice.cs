@@ -18,8 +18,6 @@ public class GirlVoice : MonoBehaviour
 
     public void SayEeew() {
         if(!hasTalked) {
-            // This clip is replaced on the next line.
-            voice.clip = new AudioClip();
             voice.clip = AudioManager.Instance.GetSound(1);
             StartCoroutine(Cooldown(1));
         }
@@ -27,7 +25,6 @@ public class GirlVoice : MonoBehaviour
 
     public void SayHi() {
         if(!hasTalked) {
-            voice.clip = new AudioClip();
             voice.clip = AudioManager.Instance.GetSound(0);
             StartCoroutine(Cooldown(1.2f));
         }
